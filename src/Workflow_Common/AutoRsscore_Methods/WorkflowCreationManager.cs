@@ -212,7 +212,7 @@ namespace Zensaro.WorkflowFramework
         {
             if (!_wfScriptDB.SetDataFiles(_wfInputParams.Table))
             {
-                ErrMsg = Resources.StoreDataFilesError + Resources.ContactDalrizo;
+                ErrMsg = Resources.StoreDataFilesError + Resources.ContactAffy;
                 Logger.Write(ErrMsg, Category.ERROR, Severity.Warning);
                 return false;
             }

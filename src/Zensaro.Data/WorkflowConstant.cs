@@ -1,0 +1,7 @@
+namespace Zensaro.Data
+{
+    public class WorkflowConstant
+    {
+        public bool AllowProgressbar { get; set; }
+    }
+}
