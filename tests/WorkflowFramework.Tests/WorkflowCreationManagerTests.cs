@@ -110,6 +110,19 @@ namespace WorkflowFramework.Tests
                 File.Delete(ws.SystemConfig);
                 TestManager manager = Create(ws, new AnalysisWorkflowData(), false);
                 Assert.Equal(string.Format(IxmelorResource.ConfigurationDBError, ws.SystemConfig), manager.ErrMsg);
+                Assert.False(File.Exists(ws.SystemConfig));
+                AssertNothingLeft(ws);
+            }
+        }
+
+        [Fact]
+        public void AScriptNameOverTheMaximumLengthFailsTheRun()
+        {
+            using (Workspace ws = new Workspace())
+            {
+                TestManager manager = new TestManager();
+                Assert.False(manager.CreateWorkflow(ws.Parameters(name: new string('R', 50)), new AnalysisWorkflowData()));
+                Assert.Equal(Resources.WorkflowNameTooLong, manager.ErrMsg);
                 AssertNothingLeft(ws);
             }
         }
