@@ -16,10 +16,7 @@ namespace Zensaro.Data.Calvin
         private readonly List<Parameter> _parameters = new List<Parameter>();
         private readonly List<GenericDataHeader> _parentDataHeaders = new List<GenericDataHeader>();
 
-        public string DataType { get; set; }
         public string FileIdentifier { get; set; }
-        public string CreationTime { get; set; }
-        public string Locale { get; set; }
 
         public List<Parameter> Parameters
         {

@@ -31,13 +31,13 @@ namespace Zensaro.Data.Calvin
 
         static GenericDataHeader ReadHeader(BinaryReader reader)
         {
+            ReadBytes(reader, ReadInt32(reader)); // data type
             GenericDataHeader header = new GenericDataHeader
             {
-                DataType = Encoding.Latin1.GetString(ReadBytes(reader, ReadInt32(reader))),
-                FileIdentifier = Encoding.Latin1.GetString(ReadBytes(reader, ReadInt32(reader))),
-                CreationTime = ReadWString(reader),
-                Locale = ReadWString(reader)
+                FileIdentifier = Encoding.Latin1.GetString(ReadBytes(reader, ReadInt32(reader)))
             };
+            ReadWString(reader); // creation time
+            ReadWString(reader); // locale
             for (int count = ReadInt32(reader); count > 0; count--)
             {
                 header.Parameters.Add(new Parameter

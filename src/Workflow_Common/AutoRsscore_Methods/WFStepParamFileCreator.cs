@@ -13,7 +13,7 @@ namespace Zensaro.WorkflowFramework
     public class WFStepParamFileCreator : IWFStepParamFileCreator
     {
         private String _templateName;
-        private List<String> _templateParams = new List<String>();
+        private List<String> _templateParams;
 
         /// <summary>
         /// Reads the template: one parameter name a line.
