@@ -116,13 +116,17 @@ namespace WorkflowFramework.Tests
         }
 
         [Fact]
-        public void AScriptNameOverTheMaximumLengthFailsTheRun()
+        public void ANameOverTheMaximumLengthFailsTheRun()
         {
             using (Workspace ws = new Workspace())
             {
                 TestManager manager = new TestManager();
                 Assert.False(manager.CreateWorkflow(ws.Parameters(name: new string('R', 50)), new AnalysisWorkflowData()));
                 Assert.Equal(Resources.WorkflowNameTooLong, manager.ErrMsg);
+                AssertNothingLeft(ws);
+
+                // a result file name over the limit fails after the script was copied, and rolls the copy back
+                Assert.False(new TestManager().CreateWorkflow(ws.Parameters(sample: new string('S', 76)), new AnalysisWorkflowData()));
                 AssertNothingLeft(ws);
             }
         }

@@ -208,9 +208,10 @@ namespace WorkflowFramework.Tests
             return new InputTable { Columns = new[] { CelColumn, ResultColumn }, Rows = rows };
         }
 
-        public CytoInputParameters Parameters(Dictionary<string, string> paramValues = null, string name = "Run1")
+        public CytoInputParameters Parameters(Dictionary<string, string> paramValues = null, string name = "Run1",
+                                              string sample = "Sample2")
         {
-            InputTable table = Table(Cel("Sample1", Guid.NewGuid().ToString()), Cel("Sample2", Guid.NewGuid().ToString()));
+            InputTable table = Table(Cel("Sample1", Guid.NewGuid().ToString()), Cel(sample, Guid.NewGuid().ToString()));
             return new CytoInputParameters(ArrayType, "CopyNumber", name, Library, Script, AWConfig, SystemConfig,
                                            UserSettings, Path.Combine(Library, "CytoScanHD.annot.db"), table, Output,
                                            null, paramValues) { SubmitDate = new DateTime(2026, 12, 10, 12, 30, 15) };

@@ -24,7 +24,7 @@ namespace Zensaro.WorkflowFramework
             set { refModelFile = value; }
         }
         private string userSettingsFile = string.Empty;
-        public string UserSettingsFile  
+        public override string UserSettingsFile  
         {
             get { return userSettingsFile; }
             set { userSettingsFile = value; }

@@ -21,7 +21,7 @@ namespace Zensaro.WorkflowFramework
             SomaticMutationThresholdFile = thresholdFile;
         }
 
-        public string UserSettingsFile
+        public override string UserSettingsFile
         {
             get;
             set;

@@ -146,7 +146,7 @@ namespace Zensaro.WorkflowFramework
 
         #endregion
 
-        public string UserSettingsFile { get; set; }
+        public virtual string UserSettingsFile { get; set; }
         public DateTime SubmitDate { get; set; }
     }
 }

@@ -188,6 +188,7 @@ namespace Zensaro.WorkflowFramework
                 String logMsgStep = String.Format(IxmelorResource.LogFormat, MethodInfo.GetCurrentMethod().Name, e.Message,
                                                   e.Source, e.StackTrace);
                 Logger.Write(logMsgStep, Category.ERROR, Severity.Warning);
+                RollbackWorkflow();
             }
             finally
             {
