@@ -175,7 +175,7 @@ namespace Zensaro.WorkflowFramework
 
                 if (!InsertWorkflowInWorkflowDB())
                 {
-                    return false; ;
+                    return false;
                 }
 
                 wfSuccessfullyCreated = OnPostCreateWorkflow();

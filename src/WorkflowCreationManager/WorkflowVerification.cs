@@ -272,9 +272,8 @@ namespace Zensaro.WorkflowFramework
 
             for (var headers = calvinData.DataHeader; headers != null; headers = headers.ParentDataHeaders.FirstOrDefault())
             {
-                foreach (var h in headers.Parameters)
+                foreach (Parameter parameter in headers.Parameters)
                 {
-                    var parameter = (Parameter)h;
                     if (parameter.Name.Equals("zensaro-array-type", StringComparison.OrdinalIgnoreCase))
                     {
                         arrayType = parameter.ValueString;
