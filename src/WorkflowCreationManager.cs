@@ -900,8 +900,6 @@ namespace Zensaro.WorkflowFramework
 
         Boolean SetInputDataSource()
         {
-            var lockFiles = new List<string>();
-            var lockFilesForDisplay = new List<string>();
             foreach (InputColumn column in _wfInputParams.Table.Columns.Where(c => c.ColumnType == ColumnType.Input))
             {
                 foreach (var extension in column.Extensions)
@@ -945,8 +943,6 @@ namespace Zensaro.WorkflowFramework
                             input3.Add(fileName == null ? string.Empty : Path.Combine(Path.GetDirectoryName(fileName), fileName+resultsExt));
                         }
                         _wfStepParams.DataSource.Add(column.LockDataSourceName + extension, input3);
-                        lockFiles.AddRange(input);
-                        lockFilesForDisplay.AddRange(input3);
                     }
                 }
 
