@@ -401,17 +401,17 @@ namespace Zensaro.WorkflowFramework
 
             Dictionary<string, IWFStepParamFileCreator> jobCreatorHT = new Dictionary<string, IWFStepParamFileCreator>();
             string paramFileLocation = string.Empty;
-            string exeDirOfWin2Calvin = string.Empty;
+            string executableDirectory = string.Empty;
             foreach (JobItem jobItem in jobItems)
             {
                 if (!String.IsNullOrEmpty(jobItem.ExecutableName))
                 {
                     // Executables are resolved against the application's base directory
-                    if (String.IsNullOrEmpty(exeDirOfWin2Calvin))
+                    if (String.IsNullOrEmpty(executableDirectory))
                     {
-                        exeDirOfWin2Calvin = System.AppDomain.CurrentDomain.BaseDirectory;
+                        executableDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
                     }
-                    jobItem.ExecutableName = Path.Combine(exeDirOfWin2Calvin, jobItem.ExecutableName);
+                    jobItem.ExecutableName = Path.Combine(executableDirectory, jobItem.ExecutableName);
                 }
 
                 if (!String.IsNullOrEmpty(jobItem.JobParams))
@@ -916,33 +916,33 @@ namespace Zensaro.WorkflowFramework
 
                     if (column.CopyToLocal)
                     {
-                        List<string> input2 = new List<string>(_wfInputParams.Table.Rows.Length);
+                        List<string> localFiles = new List<string>(_wfInputParams.Table.Rows.Length);
                         foreach (var inputItem in _wfInputParams.Table.Rows)
                         {
                             var fileName = inputItem[column];
-                            input2.Add(fileName == null ? string.Empty : Path.Combine(_wfStepParams.WorkflowFolder, Path.GetFileName(fileName) + extension));
+                            localFiles.Add(fileName == null ? string.Empty : Path.Combine(_wfStepParams.WorkflowFolder, Path.GetFileName(fileName) + extension));
                         }
                         List<int> longIndices = new List<int>();
                         int longestLength = 0;
-                        if (!UtilitiesHelper.FileLengthOk(input2, ref longIndices, ref longestLength))
+                        if (!UtilitiesHelper.FileLengthOk(localFiles, ref longIndices, ref longestLength))
                         {
-                            _wfStepParams.ErrorMsg = FormatSourceLengthMessage(GetListFromIndices(input2, longIndices), longestLength);
+                            _wfStepParams.ErrorMsg = FormatSourceLengthMessage(GetListFromIndices(localFiles, longIndices), longestLength);
                             ErrMsg = _wfStepParams.ErrorMsg;
                             return false;
                         }
-                        _wfStepParams.DataSource.Add(column.LocalDataSourceName + extension, input2);
+                        _wfStepParams.DataSource.Add(column.LocalDataSourceName + extension, localFiles);
                     }
 
                     if (column.RequireLock)
                     {
                         string resultsExt = "." + Resources.FileLockExtension + "_" + _wfData.WorkflowShortName;
-                        var input3 = new List<string>();
+                        var lockFileNames = new List<string>();
                         foreach (var inputItem in _wfInputParams.Table.Rows)
                         {
                             var fileName = inputItem[column];
-                            input3.Add(fileName == null ? string.Empty : Path.Combine(Path.GetDirectoryName(fileName), fileName+resultsExt));
+                            lockFileNames.Add(fileName == null ? string.Empty : Path.Combine(Path.GetDirectoryName(fileName), fileName+resultsExt));
                         }
-                        _wfStepParams.DataSource.Add(column.LockDataSourceName + extension, input3);
+                        _wfStepParams.DataSource.Add(column.LockDataSourceName + extension, lockFileNames);
                     }
                 }
 
@@ -992,28 +992,28 @@ namespace Zensaro.WorkflowFramework
 
         private bool AddDataSourceColumnsForOutputFiles(InputColumn column, string extension)
         {
-            List<string> input2 = new List<string>(_wfInputParams.Table.Rows.Length);
+            List<string> workFiles = new List<string>(_wfInputParams.Table.Rows.Length);
             List<string> outputFiles = new List<string>(_wfInputParams.Table.Rows.Length);
             foreach (var inputItem in _wfInputParams.Table.Rows)
             {
-                String filepath = Path.GetFileName(inputItem[column]);
+                String fileName = Path.GetFileName(inputItem[column]);
                 string outputFile = Path.GetFileName(inputItem[column]) + extension;
-                string outputFile2 = Path.Combine(_wfStepParams.OutputFolder, outputFile);
+                string outputPath = Path.Combine(_wfStepParams.OutputFolder, outputFile);
                 
-                input2.Add(Path.Combine(_wfStepParams.WorkflowFolder, outputFile));
-                outputFiles.Add(outputFile2);
+                workFiles.Add(Path.Combine(_wfStepParams.WorkflowFolder, outputFile));
+                outputFiles.Add(outputPath);
 
-                inputItem[column] = Path.Combine(_wfStepParams.OutputFolder, filepath);
+                inputItem[column] = Path.Combine(_wfStepParams.OutputFolder, fileName);
             }
             if (!string.IsNullOrEmpty(extension))
             {
-                _wfStepParams.DataSource.Add(column.ColumnName + extension, input2);
+                _wfStepParams.DataSource.Add(column.ColumnName + extension, workFiles);
             }
             List<int> longIndices = new List<int>();
             int longestLength = 0;
-            if ((!UtilitiesHelper.FileLengthOk(input2, ref longIndices, ref longestLength) || !UtilitiesHelper.FileLengthOk(outputFiles, ref longIndices, ref longestLength)))
+            if ((!UtilitiesHelper.FileLengthOk(workFiles, ref longIndices, ref longestLength) || !UtilitiesHelper.FileLengthOk(outputFiles, ref longIndices, ref longestLength)))
             {
-                _wfStepParams.ErrorMsg = FormatDestinationLengthMessage(input2, longestLength, _wfInputParams.Suffix);
+                _wfStepParams.ErrorMsg = FormatDestinationLengthMessage(workFiles, longestLength, _wfInputParams.Suffix);
                 ErrMsg = _wfStepParams.ErrorMsg;
                 return false;
             }
