@@ -185,8 +185,8 @@ namespace Zensaro.WorkflowFramework
 
             if (!string.IsNullOrWhiteSpace(illegalCharsNotAllowedFiles))
             {
-                var invalidChar = new IxmelorValidCharCheck();
-                errorMessage += Properties.Resources.IllegalCharacters + "\n" + illegalCharsNotAllowedFiles + "\n\n" + invalidChar.InvalidCharactersMsg;
+                var validCharCheck = new IxmelorValidCharCheck();
+                errorMessage += Properties.Resources.IllegalCharacters + "\n" + illegalCharsNotAllowedFiles + "\n\n" + validCharCheck.InvalidCharactersMsg;
             }
 
             if (!string.IsNullOrWhiteSpace(requiredFilesDoNotExist))
@@ -241,12 +241,12 @@ namespace Zensaro.WorkflowFramework
                 return false;
             }
 
-            var ixmelorInvalidCharCheck = new IxmelorValidCharCheck();
-            if (!ixmelorInvalidCharCheck.CheckValidAndWideCharacters(parameterValue))
+            var validCharCheck = new IxmelorValidCharCheck();
+            if (!validCharCheck.CheckValidAndWideCharacters(parameterValue))
             {
                 errorMessage = string.Format("The {0} contains an invalid character: {1}",
                     parameterName + " \"" + parameterValue + "\" ",
-                    ixmelorInvalidCharCheck.InvalidCharactersMsg);
+                    validCharCheck.InvalidCharactersMsg);
                 return false;
             }
 
