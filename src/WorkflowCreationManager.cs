@@ -528,7 +528,7 @@ namespace Zensaro.WorkflowFramework
         String GetAnalysisWorkflowDBPath(IWorkflowInputParameters inputParams)
         {
             return UtilitiesHelper.GetConfigWorkflowDBPath(inputParams.AWConfigDB);
- }
+        }
 
         Boolean InitWorkflowScriptDBAccess()
         {
